@@ -182,6 +182,8 @@ public static class Host
                 shown.Add("texture " + Colour(texture.color));
             if (g.GetComponent<LoadingRotate>())
                 shown.Add(string.Format("angle {0:0}", g.transform.eulerAngles.z));
+            if (g.GetComponent<Joystick>() is Joystick stick)
+                shown.Add(string.Format("stick hor {0:0.00} vert {1:0.00}", stick.hor, stick.vert));
             if (g.GetComponent<ControlsScript>())
                 shown.Add(string.Format("x {0:0.00}", g.transform.position.x));
             if (g.name.EndsWith("(Clone)"))
@@ -190,7 +192,7 @@ public static class Host
                 text.AppendLine("  " + g.name + ": " + string.Join(", ", shown));
         }
         foreach ((string texture, Rect rect) in GUI.drawn)
-            text.AppendLine(string.Format("  drawn {0} at ({1}, {2}) size {3}x{4}", texture, rect.x, rect.y, rect.width, rect.height));
+            text.AppendLine(string.Format("  drawn {0} at ({1:0}, {2:0}) size {3:0}x{4:0}", texture, rect.x, rect.y, rect.width, rect.height));
         return text.ToString();
     }
 

@@ -139,6 +139,8 @@ public class GUICtrl : MonoBehaviour {
 	// We need to initialize the GUI at the beginning of the match
 	private void OnGameBegin (CharacterInfoUFE player1, CharacterInfoUFE player2, StageOptions stage){
 		InitGUI ();
+		if (showGuide)
+			ShowGuide();
 	}
 	
 	private void InitGUI (){															// We use a method to initialize the GUI

@@ -49,6 +49,8 @@ public class InputInterface : MonoBehaviour {
         p1PhysicsScript = SimpleAI.Instance.p1PhysicsScript;
 
     }
+  if (notNull)
+    UpdateButInput();
   }
 
   /// <summary>
@@ -150,7 +152,11 @@ public class InputInterface : MonoBehaviour {
       }
 
     }
-    // Cleared after use, so a player 2 move lasts only while it is set again before each call.
+    if (p1FakeInput.horizontal != 0) {
+      MoveLR(p1InputController, p1FakeInput.horizontal > 0f ? 1f : -1f);
+    }
+    // Cleared after use, so a move lasts only while it is set again before each call.
+    p1FakeInput.horizontal = 0;
     p2FakeInput.horizontal = 0;
     p2FakeInput.vertical = 0;
   }
@@ -206,6 +212,7 @@ public class InputInterface : MonoBehaviour {
           p2AttackButtons.Add(newInput.inputButtonName, new TrickBool(false));
        }
     }
+    notNull = true;
 
   }
 

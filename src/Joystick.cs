@@ -48,7 +48,10 @@ public class Joystick : MonoBehaviour {
 
     void Update() {
 
-        tmp = CheckJoysticInput();
+        // Both paths share isActive and startPos, so in the editor, where there are no touches, the
+        // touch path would end the mouse's stick: it runs on devices only.
+        if (!Application.isEditor)
+            tmp = CheckJoysticInput();
         if (isActive) {
             hor = tmp.horizontal;
             vert = tmp.vertical;
@@ -57,8 +60,7 @@ public class Joystick : MonoBehaviour {
             vert = 0;
         }
 
-        // In the editor the mouse result replaces the touch result for the frame, and both paths
-        // share isActive and startPos.
+        // In the editor the mouse drives the stick.
         if (Application.isEditor) {
             tmp = DemoMode();
             if (isActive) {

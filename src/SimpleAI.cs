@@ -64,11 +64,16 @@ public class SimpleAI : MonoBehaviour
     }
 
     private void Start()
-    { }
+    {
+        SimpleAIInit();
+    }
 
 	void Update () {
         if (isRunning)
+        {
             SimpleAILogic();
+            GenerateRandomAttack();
+        }
 	}
 
     /// <summary>

@@ -46,4 +46,20 @@ public abstract class GameTest : IDisposable
         Host.Run("wait 1.1");
         Assert.Equal(NMenu.NMenuState.Normal, NMenu.Instance.State);
     }
+
+    /// <summary>
+    /// Play from the menu, then a key to close the guide.
+    /// </summary>
+    protected void StartMatch(bool editor = false)
+    {
+        Start(editor: editor);
+        Host.Run("wait 1.1");
+        Host.Run("click NMenu.Play");
+        Host.Run("key Space");
+    }
+
+    protected static float X(int player)
+    {
+        return (player == 1 ? UFE.GetPlayer1ControlsScript() : UFE.GetPlayer2ControlsScript()).transform.position.x;
+    }
 }
