@@ -82,14 +82,17 @@ public class GUICtrl : MonoBehaviour {
 
 	private void OnRoundEnds(CharacterInfoUFE winner, CharacterInfoUFE loser){
 		if(winner == UFE.config.player1Character){							// If the winner of the round was player1...
-			// Only the first win icon of each player is switched on here.
 			if(p1win1Txtr && !p1win1Txtr.enabled){							// We check if the the victory icon is enabled
 				p1win1Txtr.enabled = true;									// and if not, we enable it
+			} else if(p1win2Txtr && !p1win2Txtr.enabled){					// Otherwise this is the second victory
+				p1win2Txtr.enabled = true;
 			}
 		}
 		if(winner == UFE.config.player2Character){							// Or if the winner of the round was player2...
 			if(p2win1Txtr && !p2win1Txtr.enabled){							// We check if the the victory icon is enabled
 				p2win1Txtr.enabled = true;									// and if not, we enable it
+			} else if(p2win2Txtr && !p2win2Txtr.enabled){					// Otherwise this is the second victory
+				p2win2Txtr.enabled = true;
 			}
 		}
 	}

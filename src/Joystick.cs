@@ -15,7 +15,7 @@ public class Joystick : MonoBehaviour {
     /// changes don't move or resize these areas.
     /// </summary>
     private Rect joystickArea = new Rect(0, 0, Screen.width/2, Screen.height);
-    private Rect fireButtonArea = new Rect(Screen.height/2, Screen.width*3/4, Screen.height/8, Screen.height/8);
+    private Rect fireButtonArea = new Rect(Screen.width*3/4, Screen.height/2, Screen.height/8, Screen.height/8);
 
     private bool isActive;
 

@@ -210,9 +210,9 @@ public class Selector : MonoBehaviour
     }
 
     /// <summary>
-    /// Wraps an unbounded index into 0..max-1. For example, with max 4, 5 gives 1 and -1 gives 1
-    /// (not 3), so stepping backwards past zero does not mirror a forward wrap. A value equal to
-    /// max falls into the Abs branch and gives 0. max must be non-zero.
+    /// Wraps an unbounded index into 0..max-1. For example, with max 4, 5 gives 1 and -1 gives 3,
+    /// so stepping backwards past zero wraps to the last item as a forward wrap does to the first.
+    /// A value equal to max falls into the last branch and gives 0. max must be non-zero.
     /// </summary>
     private int ClampNumberPro(int value, int max)
     {
@@ -228,7 +228,7 @@ public class Selector : MonoBehaviour
             }
             else
             {
-                return Mathf.Abs(value % max);
+                return (value % max + max) % max;
             }
         }
     }

@@ -27,6 +27,7 @@ public class MatchTests : GameTest
         Assert.True(hud.p1win1Txtr.enabled);
         Assert.Equal(1f, hud.p2HPBar.value);
         Host.Run("hit 2 1000");
+        Assert.True(hud.p1win2Txtr.enabled);
         Assert.Equal(1, PlayerPrefs.GetInt("Best Score"));
         Assert.True(NGameMenu.Instance.wonWindow.activeSelf);
         Start();
@@ -40,6 +41,7 @@ public class MatchTests : GameTest
         Host.Run("hit 1 1000");
         Host.Run("hit 1 1000");
         Assert.True(NGameMenu.Instance.lostWindow.activeSelf);
+        Assert.True(Find<GUICtrl>().p2win2Txtr.enabled);
         Assert.False(NGameMenu.Instance.wonWindow.activeSelf);
         Assert.False(PlayerPrefs.HasKey("Best Score"));
     }
@@ -65,7 +67,7 @@ public class MatchTests : GameTest
         Host.Run("release");
         Host.Run("wait 0");
         Assert.Equal(0f, stick.hor);
-        Assert.Equal(new[] { "FireButton" }, GUI.drawn.Select(d => d.texture));
+        Assert.Equal(("FireButton", new Rect(960, 360, 90, 90)), GUI.drawn.Single());
     }
 
     [Fact]

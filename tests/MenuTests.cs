@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -112,5 +113,15 @@ public class MenuTests : GameTest
         Host.Run("click NMenu.Play");
         Assert.Contains("UFE: Mara vs " + config.p2CharStorage.name + " on Harbour", log.ToString());
         Assert.False(selector.allButtons.activeSelf);
+    }
+
+    [Fact]
+    public void PreviousFromTheFirstCharacterShowsTheLast()
+    {
+        StartInMenu();
+        Host.Run("click Selector.OnCharButton");
+        Host.Run("click Selector.PreviousBotton");
+        Assert.Same(UFE.config.characters[2], UFE.config.p1CharStorage);
+        Assert.Equal(new[] { "OlegModel(Clone)" }, UnityEngine.Object.FindObjectsOfType<Animator>().Select(a => a.gameObject.name).Where(n => n.EndsWith("(Clone)")));
     }
 }
