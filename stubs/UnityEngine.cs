@@ -263,6 +263,7 @@ namespace UnityEngine
             Resume(r);
         }
 
+        // A coroutine stops once its object is inactive or gone.
         static void Resume(Routine r)
         {
             if (!r.owner.gameObject || !r.owner.gameObject.activeInHierarchy || !Guard(() => r.steps.MoveNext()))
@@ -276,8 +277,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// OnDisable runs for a behaviour that was enabled on an active object; its object's
-        /// coroutines stop when the object goes inactive.
+        /// OnDisable runs for a behaviour that was enabled on an active object.
         /// </summary>
         internal static void Disable(Behaviour b)
         {
@@ -443,17 +443,14 @@ namespace UnityEngine
     {
         None,
         Escape,
-        Space,
-        Return
+        Space
     }
 
     public enum TouchPhase
     {
         Began,
         Moved,
-        Stationary,
-        Ended,
-        Canceled
+        Stationary
     }
 
     public struct Touch
