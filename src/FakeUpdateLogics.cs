@@ -44,6 +44,12 @@ public class FakeUpdateLogics : MonoBehaviour
         AMEvents.AMEvents.SetStatus(Statuses, true);
     }
 
+    void OnDestroy()
+    {
+        AMEvents.AMEvents.ChangeStatus -= HandleChangeStatus;
+        AMEvents.AMEvents.EndShowStatus -= HandleEndShowStatus;
+    }
+
     private void Start_Test()
     {
         test = true;

@@ -59,6 +59,16 @@ public class GUICtrl : MonoBehaviour {
         buttons.SetActive(true);
     }
 
+	// The UFE events are static, so the handlers are taken off again when the HUD goes.
+	void OnDestroy () {
+		UFE.OnGameBegin -= OnGameBegin;
+		UFE.OnRoundBegins -= OnRoundBegins;
+		UFE.OnRoundEnds -= OnRoundEnds;
+		UFE.OnGameEnds -= OnGameEnds;
+		UFE.OnTimer -= OnTimer;
+		UFE.OnLifePointsChange -= OnLifePointsChange;
+	}
+
     void Update()
     {
         // Update still runs while timeScale is 0, so any key press can close the paused guide.
@@ -102,7 +112,7 @@ public class GUICtrl : MonoBehaviour {
 		if(winner == UFE.config.player1Character){							// If the winner of the match was player1...
             // Player 1 wins are counted and stored under the key BScore reads.
             bestScore++;
-            PlayerPrefs.SetInt("Best Score", bestScore++);
+            PlayerPrefs.SetInt("Best Score", bestScore);
             NGameMenu.Instance.OnWon();
 		}
 		if(winner == UFE.config.player2Character){							// Or if the winner of the match was player2...

@@ -42,6 +42,10 @@ public class InputInterface : MonoBehaviour {
     p1PhysicsScript = SimpleAI.Instance.p1PhysicsScript;
   }
 
+  void OnDestroy() {
+    UFE.OnGameBegin -= OnGameBegin;
+  }
+
   void Update () {
 
   // Retried every frame until SimpleAI provides a physics script.

@@ -94,6 +94,14 @@ public class SimpleAI : MonoBehaviour
         startRoundTimer = UFE.config.roundOptions.timer;
     }
 
+    private void OnDestroy()
+    {
+        UFE.OnRoundEnds -= OnRoundEnds;
+        UFE.OnGameBegin -= OnGameBegin;
+        UFE.OnGameEnds -= OnGameEnds;
+        UFE.OnTimer -= OnTimer;
+    }
+
     /// <summary>
     /// Collects every button except the start button as an attack candidate. The lists are
     /// appended, not cleared, so each OnGameBegin adds the buttons again.

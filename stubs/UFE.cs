@@ -38,14 +38,7 @@ public class UFE : MonoBehaviour
 
     void Awake()
     {
-        // A newly loaded engine has no listeners yet.
         instance = this;
-        OnGameBegin = null;
-        OnRoundBegins = null;
-        OnRoundEnds = null;
-        OnGameEnds = null;
-        OnTimer = null;
-        OnLifePointsChange = null;
     }
 
     /// <summary>

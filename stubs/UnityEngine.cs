@@ -21,7 +21,7 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) { return !(a == b); }
         public override bool Equals(object o) { return ReferenceEquals(this, o); }
         public override int GetHashCode() { return base.GetHashCode(); }
-        static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
+        static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed || o is Component c && c.owner.destroyed; }
 
         /// <summary>
         /// Copies a GameObject and its components to a position; the copy is awoken and started anew.
@@ -45,11 +45,11 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            obj.destroyed = true;
             if (obj is Component c)
                 c.gameObject.components.Remove(c);
             else
                 EngineLoop.objects.Remove((GameObject)obj);
+            obj.destroyed = true;
         }
 
         /// <summary>
@@ -66,12 +66,24 @@ namespace UnityEngine
         }
     }
 
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
+
     public class Component : Object
     {
         internal bool awoken;
         internal bool started;
 
-        public GameObject gameObject { get; internal set; }
+        internal GameObject owner;
+
+        // As in Unity, a destroyed component's object can no longer be reached.
+        public GameObject gameObject
+        {
+            get { return this ? owner : throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed."); }
+            internal set { owner = value; }
+        }
         public Transform transform { get { return gameObject.transform; } }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
     }
@@ -197,10 +209,13 @@ namespace UnityEngine
         static int frame;
 
         /// <summary>
-        /// Empties the scene and sets the clock and the input back, as a new start of the game does.
+        /// Unloads the scene, running OnDestroy for each awoken component, and sets the clock and the
+        /// input back, as loading the game's scene anew does.
         /// </summary>
         public static void Reset()
         {
+            foreach (Component c in objects.SelectMany(g => g.components).Where(c => c.awoken).ToList())
+                Call(c, "OnDestroy");
             foreach (GameObject g in objects)
                 g.destroyed = true;
             objects.Clear();
@@ -265,7 +280,7 @@ namespace UnityEngine
         // A coroutine stops once its object is inactive or gone.
         static void Resume(Routine r)
         {
-            if (!r.owner.gameObject || !r.owner.gameObject.activeInHierarchy || !Guard(() => r.steps.MoveNext()))
+            if (!r.owner || !r.owner.gameObject.activeInHierarchy || !Guard(() => r.steps.MoveNext()))
             {
                 routines.Remove(r);
                 return;

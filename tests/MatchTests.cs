@@ -30,8 +30,17 @@ public class MatchTests : GameTest
         Assert.True(hud.p1win2Txtr.enabled);
         Assert.Equal(1, PlayerPrefs.GetInt("Best Score"));
         Assert.True(NGameMenu.Instance.wonWindow.activeSelf);
-        Start();
-        Assert.Equal("1", Find<BScore>().GetComponent<UILabel>().text);
+        Host.Run("click NMenu.Play");
+        Host.Run("key Space");
+        Host.Run("hit 2 1000");
+        Host.Run("hit 2 1000");
+        Assert.Equal(2, PlayerPrefs.GetInt("Best Score"));
+
+        StartMatch();
+        Assert.Equal("2", Find<BScore>().GetComponent<UILabel>().text);
+        Host.Run("hit 2 1000");
+        Host.Run("hit 2 1000");
+        Assert.Equal(3, PlayerPrefs.GetInt("Best Score"));
     }
 
     [Fact]

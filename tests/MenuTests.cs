@@ -31,6 +31,8 @@ public class MenuTests : GameTest
         Assert.Equal(NMenu.NMenuState.FakeUpdate, NMenu.Instance.State);
         Host.Run("wait 0.2");
         Assert.Equal(NMenu.NMenuState.Normal, NMenu.Instance.State);
+        Start();
+        Assert.Equal(2, log.ToString().Split("Change status to Downloading update").Length - 1);
     }
 
     [Fact]
