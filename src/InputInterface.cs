@@ -6,7 +6,7 @@ public class InputInterface : MonoBehaviour {
   [Range(0,1)]
   public float joystickThreshold;
 
-  public static InputInterface xz;
+  public static InputInterface Instance;
 
   [HideInInspector] public Joystick jstck;
 
@@ -32,8 +32,8 @@ public class InputInterface : MonoBehaviour {
   private bool notNull;
 
     void Awake() {
-      // The last instance to wake is the one reachable through xz.
-      InputInterface.xz = this;
+      // The last instance to wake is the one reachable through Instance.
+      InputInterface.Instance = this;
       jstck = gameObject.GetComponent<Joystick>();
     }
 
@@ -96,31 +96,31 @@ public class InputInterface : MonoBehaviour {
     // threshold of 0.3, 0.2 leaves the axis alone and 0.31 gives 1.
     if (jstck.vert != 0f) {
       if (jstck.vert > joystickThreshold) {
-        InputEvents evZ = null;
-        p1InputController.inputs.TryGetValue(p1InputController.verticalAxis, out evZ);
-        evZ.axis = 1f;
-        evZ.axisRaw = 1f;
+        InputEvents ev = null;
+        p1InputController.inputs.TryGetValue(p1InputController.verticalAxis, out ev);
+        ev.axis = 1f;
+        ev.axisRaw = 1f;
       }
       if (jstck.vert < -joystickThreshold) {
-        InputEvents evZ = null;
-        p1InputController.inputs.TryGetValue(p1InputController.verticalAxis, out evZ);
-        evZ.axis = -1f;
-        evZ.axisRaw = -1f;
+        InputEvents ev = null;
+        p1InputController.inputs.TryGetValue(p1InputController.verticalAxis, out ev);
+        ev.axis = -1f;
+        ev.axisRaw = -1f;
       }
 
     }
     if (jstck.hor != 0f) {
       if (jstck.hor > joystickThreshold) {
-        InputEvents evZ = null;
-        p1InputController.inputs.TryGetValue(p1InputController.horizontalAxis, out evZ);
-        evZ.axis = 1f;
-        evZ.axisRaw = 1f;
+        InputEvents ev = null;
+        p1InputController.inputs.TryGetValue(p1InputController.horizontalAxis, out ev);
+        ev.axis = 1f;
+        ev.axisRaw = 1f;
       }
       if (jstck.hor < -joystickThreshold) {
-        InputEvents evZ = null;
-        p1InputController.inputs.TryGetValue(p1InputController.horizontalAxis, out evZ);
-        evZ.axis = -1f;
-        evZ.axisRaw = -1f;
+        InputEvents ev = null;
+        p1InputController.inputs.TryGetValue(p1InputController.horizontalAxis, out ev);
+        ev.axis = -1f;
+        ev.axisRaw = -1f;
       }
     }
 

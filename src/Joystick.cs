@@ -203,19 +203,19 @@ public class Joystick : MonoBehaviour {
         return false;
     }
 
-    public bool GetTouchByID(int id, out Touch xz) {
+    public bool GetTouchByID(int id, out Touch touch) {
         if (Input.touchCount > 0) {
             Touch[] tc = Input.touches;
             foreach (var i in tc) {
                 if (i.fingerId == id) {
-                    xz = i;
+                    touch = i;
                     return true;
                 }
             }
-            xz = new Touch();
+            touch = new Touch();
             return false;
         }
-        xz = new Touch();
+        touch = new Touch();
         return false;
     }
 

@@ -265,7 +265,7 @@ public class SimpleAI : MonoBehaviour
                     {
                         string curButtonName = p2AttackButtonNames[UnityEngine.Random.Range(0, p2AttackButtonNames.Count)];
 
-                        InputInterface.xz.ButtonPress(InputInterface.xz.p2AttackButtons, curButtonName);
+                        InputInterface.Instance.ButtonPress(InputInterface.Instance.p2AttackButtons, curButtonName);
                     }
                 }
             }
@@ -281,11 +281,11 @@ public class SimpleAI : MonoBehaviour
             //pay player - p1
             if (p1Controls.currentState != PossibleStates.Down)
             {
-                InputInterface.xz.p1FakeInput.horizontal = MoveDirection(player);
+                InputInterface.Instance.p1FakeInput.horizontal = MoveDirection(player);
             }
             else
             {
-                InputInterface.xz.p1FakeInput.horizontal = 0;
+                InputInterface.Instance.p1FakeInput.horizontal = 0;
             }
         }
         else
@@ -293,11 +293,11 @@ public class SimpleAI : MonoBehaviour
             //pay player - p2
             if (p2Controls.currentState != PossibleStates.Down)
             {
-                InputInterface.xz.p2FakeInput.horizontal = MoveDirection(player);
+                InputInterface.Instance.p2FakeInput.horizontal = MoveDirection(player);
             }
             else
             {
-                InputInterface.xz.p2FakeInput.horizontal = 0;
+                InputInterface.Instance.p2FakeInput.horizontal = 0;
             }
         }
     }
@@ -310,11 +310,11 @@ public class SimpleAI : MonoBehaviour
         //Checking stun state on player
         if (player == Players.Player1 && p1Controls.currentState != PossibleStates.Down)
         {
-            InputInterface.xz.MoveUD(p1InputController, 1);
+            InputInterface.Instance.MoveUD(p1InputController, 1);
         }
         else if (p2Controls.currentState != PossibleStates.Down)
         {
-            InputInterface.xz.MoveUD(p2InputController, 1);
+            InputInterface.Instance.MoveUD(p2InputController, 1);
         }
     }
 
