@@ -63,8 +63,8 @@ public class InputInterface : MonoBehaviour {
   /// </summary>
   public void UpdateButInput () {
     foreach (KeyValuePair<string, TrickBool> keyValue in p1AttackButtons) {
-      if (keyValue.Value.bl == true) {
-      keyValue.Value.bl = false;
+      if (keyValue.Value.pressed) {
+      keyValue.Value.pressed = false;
        foreach (KeyValuePair<InputReferences, InputEvents> inputPair in p1InputController.inputs) {
              // A flag reaches the engine only where its dictionary key equals a controller's
              // inputButtonName.
@@ -78,8 +78,8 @@ public class InputInterface : MonoBehaviour {
 
     }
     foreach (KeyValuePair<string, TrickBool> keyValue in p2AttackButtons) {
-      if (keyValue.Value.bl == true) {
-      keyValue.Value.bl = false;
+      if (keyValue.Value.pressed) {
+      keyValue.Value.pressed = false;
        foreach (KeyValuePair<InputReferences, InputEvents> inputPair in p2InputController.inputs) {
              if (inputPair.Key.inputButtonName == keyValue.Key) {
                 inputPair.Value.button = true;
@@ -169,22 +169,22 @@ public class InputInterface : MonoBehaviour {
 
   public void P1Button1Press() {
     // Throws KeyNotFoundException unless OnGameBegin has added a button with this name.
-    p1AttackButtons["P1Button1"].bl = true;
+    p1AttackButtons["P1Button1"].pressed = true;
   }
   public void P1Button2Press() {
-    p1AttackButtons["P1Button2"].bl = true;
+    p1AttackButtons["P1Button2"].pressed = true;
   }
   public void P1Button3Press() {
-    p1AttackButtons["P1Button3"].bl = true;
+    p1AttackButtons["P1Button3"].pressed = true;
   }
   public void P1Button4Press() {
-    p1AttackButtons["P1Button4"].bl = true;
+    p1AttackButtons["P1Button4"].pressed = true;
   }
   public void P1Button5Press() {
-    p1AttackButtons["P1Button5"].bl = true;
+    p1AttackButtons["P1Button5"].pressed = true;
   }
   public void P1Button6Press() {
-    p1AttackButtons["P1Button6"].bl = true;
+    p1AttackButtons["P1Button6"].pressed = true;
   }
 
 
@@ -202,7 +202,7 @@ public class InputInterface : MonoBehaviour {
     foreach (InputReferences newInput in p1InputController.buttons) {
       // Existing keys are kept, so the same TrickBool objects and any pending flags carry into the
       // next game.
-      if (newInput.inputButtonName != "P1Start" && p1AttackButtons.ContainsKey(newInput.inputButtonName) != true) {
+      if (newInput.inputButtonName != "P1Start" && !p1AttackButtons.ContainsKey(newInput.inputButtonName)) {
           p1AttackButtons.Add(newInput.inputButtonName, new TrickBool(false));
        }
     }
@@ -212,7 +212,7 @@ public class InputInterface : MonoBehaviour {
 
 
     foreach (InputReferences newInput in p2InputController.buttons) {
-      if (newInput.inputButtonName != "P1Start" && p2AttackButtons.ContainsKey(newInput.inputButtonName) != true) {
+      if (newInput.inputButtonName != "P1Start" && !p2AttackButtons.ContainsKey(newInput.inputButtonName)) {
           p2AttackButtons.Add(newInput.inputButtonName, new TrickBool(false));
        }
     }
@@ -236,13 +236,13 @@ public class InputInterface : MonoBehaviour {
   }
 
   public void ButtonPress(Dictionary<string, TrickBool> dict, string buttName) {
-    dict[buttName].bl = true;
+    dict[buttName].pressed = true;
   }
 
   public class TrickBool {
-    public bool bl;
-    public TrickBool (bool b) {
-      this.bl = b;
+    public bool pressed;
+    public TrickBool (bool pressed) {
+      this.pressed = pressed;
     }
   }
 
