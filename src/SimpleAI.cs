@@ -324,19 +324,11 @@ public class SimpleAI : MonoBehaviour
     {
         if (player == Players.Player1)
         {
-            Vector3 directionVector;
-
-            directionVector = Vector3.Normalize(p2Controls.gameObject.transform.position - p1Controls.gameObject.transform.position);
-
-            return directionVector.x;
+            return Vector3.Normalize(p2Controls.gameObject.transform.position - p1Controls.gameObject.transform.position).x;
         }
         else
         {
-            Vector3 directionVector;
-
-            directionVector = Vector3.Normalize(p1Controls.gameObject.transform.position - p2Controls.gameObject.transform.position);
-
-            return directionVector.x;
+            return Vector3.Normalize(p1Controls.gameObject.transform.position - p2Controls.gameObject.transform.position).x;
         }
     }
 
